@@ -45,8 +45,7 @@ namespace AppServer
 
         private void Write(string operation, params object[] arguments)
         {
-            lock (log)
-                log.WriteLine(operation + "(" + Join(arguments) + ")");
+            log.WriteLine(operation + "(" + Join(arguments) + ")");
         }
 
         /// <summary>
