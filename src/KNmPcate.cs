@@ -41,6 +41,10 @@ namespace KNmPcateBD
             g_valueB = valueB;
             KactusDiscovery.ServiceWrapper<KNmPcateBD.ServiceReference.IKNmPcateWCF> WCF;
             WCF = new KactusDiscovery.ServiceWrapper<KNmPcateBD.ServiceReference.IKNmPcateWCF>(valueA, valueB);
+            // The previous channel, often broken when a reconnect gets here, is aborted so its
+            // connection is not left open.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             // Only the channel is kept; the wrapper lives only in this method.
             com = WCF.Channel;
         }
