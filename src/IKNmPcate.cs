@@ -1,8 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using System.ServiceModel;
-using System.Xml.Serialization;
-using System.Net.Security;
 
 namespace KNmPcateBD
 {

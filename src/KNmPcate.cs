@@ -2,7 +2,6 @@ using KactusDiscovery;
 using System;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
-using System.Xml.Serialization;
 
 namespace KNmPcateBD
 {
