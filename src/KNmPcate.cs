@@ -325,8 +325,7 @@ namespace KNmPcateBD
         {
             try
             {
-                System.DateTime returnFecha = com.BuscarFechaServidor();
-                return returnFecha;
+                return com.BuscarFechaServidor();
             }
             catch (FaultException bad_generic_ex) { throw new System.Runtime.InteropServices.COMException(bad_generic_ex.Message); }
             catch (CommunicationException ex) { throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message); }
@@ -375,8 +374,7 @@ namespace KNmPcateBD
             try
             {
                 object[] oBUS_NmPcate = (object[])pDataIN;
-                int returnValue = com.GenerarRMT(oBUS_NmPcate);
-                return returnValue;
+                return com.GenerarRMT(oBUS_NmPcate);
             }
             catch (FaultException bad_generic_ex) { throw new System.Runtime.InteropServices.COMException(bad_generic_ex.Message); }
             catch (CommunicationException ex) { throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message); }
