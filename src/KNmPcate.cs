@@ -131,7 +131,7 @@ namespace KNmPcateBD
             object[] o;
             // A single non-array value is wrapped, for example 5 becomes {5} and DBNull becomes
             // {""}.
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
                 o = (object[])Params;
             else
             {
